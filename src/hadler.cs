@@ -58,7 +58,7 @@ namespace System_Controller
         public string bora_ver_name = null;
 
         // 접속할 서버 아이피 및 포트 선언
-        private string server_ipv4_address = "203.0.113.10";
+        private string server_ipv4_address = Environment.GetEnvironmentVariable("SYSTEM_CONTROLLER_SERVER_IP") ?? "203.0.113.10";
         private int server_port_number = 7070;
 
         // 기다림 용도 변수 선언
@@ -130,7 +130,7 @@ namespace System_Controller
                 client = new TcpClient();
 
                 // 서버 아이피 설정
-                if (my_bora_info[3] == "2") server_ipv4_address = "203.0.113.20"; // 원격 서버 아이피
+                if (my_bora_info[3] == "2") server_ipv4_address = Environment.GetEnvironmentVariable("SYSTEM_CONTROLLER_REMOTE_SERVER_IP") ?? "203.0.113.20"; // 원격 서버 아이피
 
                 try
                 {
