@@ -491,6 +491,7 @@ namespace System_Controller
                                     {
                                         zip.Password = "ZIP_PASSWORD_PLACEHOLDER"; // 비밀번호 입력
                                         zip.StatusMessageTextWriter = Console.Out;
+                                        zip.ExtractProgress += ExtractProgress;
 
                                         // 압축 항목이 압축 풀 폴더 안에 있는지 확인
                                         string extractRoot = Path.GetFullPath(zipPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;

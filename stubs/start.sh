@@ -5,7 +5,7 @@
 # Type log lines into the kiosk client stand-in that the program launches; Ctrl+D ends both.
 set -eu
 top=$(cd "$(dirname "$0")/.." && pwd)
-dotnet build "$top/src" -v quiet -nologo
+dotnet build "$top/src" -v quiet -nologo -clp:ErrorsOnly
 rm -rf "$top/run" && mkdir -p "$top/run/C:\\BoraTelescope\\BoraTelescope_Demo"
 cd "$top/run"
 cp "$top/src/bora_info.txt" 'C:\XRTeleSpinCam\bora_info.txt'
