@@ -11,9 +11,6 @@ namespace System_Controller.Tests
         static Thread[] StartLikeMain(hadler h)
         {
             h.REPORT_TO_SERVER();
-            // The kiosk-client listener of an earlier test is left open, as the program ends there.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             var threads = new[] { new Thread(h.RECIEVE_FROM_SYSTEM_CONTROLLER_SERVER), new Thread(h.LOCALSERVER_FOR_BORA_CLIENT) };
             foreach (var thread in threads) thread.Start();
             return threads;
