@@ -9,6 +9,12 @@ namespace System_Controller
         public static Logger Instance { get; } = new Logger();
 
         private readonly object write_lock = new object();
+        private readonly string folder = Path.Combine(AppContext.BaseDirectory, "Log");
+
+        private Logger()
+        {
+            Directory.CreateDirectory(folder);
+        }
 
         public void Info(string message)
         {
@@ -24,8 +30,6 @@ namespace System_Controller
         {
             lock (write_lock)
             {
-                string folder = Path.Combine(AppContext.BaseDirectory, "Log");
-                Directory.CreateDirectory(folder);
                 DateTime now = DateTime.Now;
                 File.AppendAllText(Path.Combine(folder, now.ToString("yyyy-MM-dd") + ".log"),
                     now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + message + Environment.NewLine);

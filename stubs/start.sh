@@ -14,6 +14,6 @@ cp "$top/stubs/Data_Client.exe" 'C:\XRTeleSpinCam\Data_Client\\Data_Client.exe'
 python3 "$top/stubs/system_controller_server.py" serve "$@" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
-sleep 1
+for i in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/7070) 2>/dev/null && break; sleep 0.1; done
 export SYSTEM_CONTROLLER_SERVER_IP=127.0.0.1 SYSTEM_CONTROLLER_REMOTE_SERVER_IP=127.0.0.1 http_proxy=http://127.0.0.1:8070
 PATH="$top/stubs/opener:$PATH" dotnet "$top/src/bin/Debug/net10.0/SystemControllerClient.dll"

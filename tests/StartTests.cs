@@ -24,7 +24,7 @@ namespace System_Controller.Tests
         {
             string mark = Path.Combine(folder, Path.GetFileName(name) + ".ran");
             File.WriteAllText(Path.Combine(folder, name), "#!/bin/sh\ntouch '" + mark + "'\n");
-            File.SetUnixFileMode(Path.Combine(folder, name), (UnixFileMode)0x1ED); // rwxr-xr-x
+            File.SetUnixFileMode(Path.Combine(folder, name), UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
             return mark;
         }
 
