@@ -11,7 +11,8 @@ namespace System_Controller.Tests
     {
         const string Folder = @"C:\BoraTelescope\BoraTelescope_Demo";
 
-        static Func<string, string> Server(string pc_answer, string version_answer = "최신 클라이언트 버전", string flag_answer = "최신 모드 상태 플래그 값") => line =>
+        // The system controller server's answers, by the lines the program sends.
+        internal static Func<string, string> Server(string pc_answer, string version_answer = "최신 클라이언트 버전", string flag_answer = "최신 모드 상태 플래그 값") => line =>
             line == "클라이언트 종료" ? null
             : line.StartsWith("CHECK_PC_SYSTEM_ID,") ? pc_answer
             : line.StartsWith("CHECK_RECOMMAND_CLIENT_VER,") ? version_answer

@@ -51,11 +51,7 @@ namespace System_Controller.Tests
         public void Repeated_error_is_reported_ten_times_then_summed_up_before_the_next_error()
         {
             using var work = new WorkFolder("1");
-            using var server = new LinePeer(7070, line =>
-                line == "클라이언트 종료" ? null
-                : line.StartsWith("CHECK_RECOMMAND_CLIENT_VER,") ? "최신 클라이언트 버전"
-                : line.StartsWith("CHECK_RECOMMAND_MODE_STATUS_FLAG,") ? "최신 모드 상태 플래그 값"
-                : "OK");
+            using var server = new LinePeer(7070, CheckInTests.Server("Exist"));
             var threads = StartLikeMain(new hadler());
             string[] Reports() => server.Lines.Where(line => line.StartsWith("REPORT_ERROR_ID,")).ToArray();
 
