@@ -53,19 +53,16 @@ def serve(state):
     class Web(http.server.BaseHTTPRequestHandler):
         def do_GET(self):
             if self.path.endswith(os.path.basename(package)):
-                self.send_response(200)
-                self.send_header("Content-Length", str(os.path.getsize(package)))
-                self.end_headers()
                 with open(package, "rb") as f:
-                    shutil.copyfileobj(f, self.wfile)
+                    body = f.read()
             elif "checkip" in self.path or "checkip" in self.headers.get("Host", ""):
                 body = ("<html><body>Current IP Address: %s</body></html>" % self.client_address[0]).encode()
-                self.send_response(200)
-                self.send_header("Content-Length", str(len(body)))
-                self.end_headers()
-                self.wfile.write(body)
             else:
-                self.send_error(404)
+                return self.send_error(404)
+            self.send_response(200)
+            self.send_header("Content-Length", str(len(body)))
+            self.end_headers()
+            self.wfile.write(body)
 
     socketserver.ThreadingTCPServer.allow_reuse_address = True
     web = http.server.ThreadingHTTPServer(("127.0.0.1", state.http_port), Web)
