@@ -117,6 +117,8 @@ namespace System_Controller
 				Console.WriteLine("프로그램이\u00A0이미\u00A0실행되고\u00A0있습니다.");
 				Logger.Instance.Info("프로그램이\u00A0이미\u00A0실행되고\u00A0있습니다.");
 			}
+			// Keeps the mutex until Main ends, so that no garbage collection closes it while this copy runs.
+			GC.KeepAlive(mutex);
 		}
 
 		//프로그램 종료 시 핸들러

@@ -44,6 +44,8 @@ namespace System_Controller
 
         // Output Message
         private string strMsg_error = null;
+        // 에러 보고 스레드가 하나씩 차례로 strMsg_error 와 에러 억제 변수들을 쓰도록 잠금
+        private readonly object error_lock = new object();
         private string my_pc_system_id = null;
         private string my_client_ver_id = null;
         private string my_mode_status_flag = null;
@@ -594,6 +596,11 @@ namespace System_Controller
                                 {
                                     Logger.Instance.Error(e);
                                     Console.WriteLine("파일 압축 풀기 실패");
+
+                                    _Cmsg = "파일 압축 풀기 실패";
+
+                                    // 업데이트 실패
+                                    IsUpdateSuccess = false;
                                 }
 
                             }
@@ -1029,10 +1036,10 @@ namespace System_Controller
                     }
                     if (msg_fromClient.Contains("ERROR"))
                     {
-                        strMsg_error = msg_fromClient;
+                        string error_line = msg_fromClient;
 
                         //질문 - 원래 이렇게 뒤에 () 주나..? 보통?/other이런 부분은 0 주는건가..?
-                        Thread t_error = new Thread(new ThreadStart(DO_ON_ERROR_ID));
+                        Thread t_error = new Thread(new ThreadStart(() => { lock (error_lock) { strMsg_error = error_line; DO_ON_ERROR_ID(); } }));
                         t_error.Start();
                     }
 
@@ -1075,6 +1082,9 @@ namespace System_Controller
                     break;
                 }
             }
+
+            // LOCAL 서버 수신 대기 종료
+            server_listen.Stop();
         }
 
         //질문 : 함수 파라미터 자료구조 관련..
@@ -1113,6 +1123,9 @@ namespace System_Controller
             try
             {
                 sw.WriteLine(msg_toServer);
+
+                // 서버 접속 닫기
+                client.Close();
             }
             catch (Exception e)
             {

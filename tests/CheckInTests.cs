@@ -96,6 +96,17 @@ namespace System_Controller.Tests
         }
 
         [Fact]
+        public void Package_that_fails_to_extract_is_reported_as_such()
+        {
+            using var work = new WorkFolder("1");
+
+            var lines = Update(work, ("BoraTelescope_Data", 10), ("BoraTelescope_Data/filler.bin", OverSizeFloor));
+
+            Assert.Equal("client_ver_id 100 Demo", work.Info[1]);
+            Assert.Contains("CONFIRM_INSTAL_RECOMMAND_CLIENT_VER,파일 압축 풀기 실패", lines);
+        }
+
+        [Fact]
         public void Package_with_an_entry_outside_the_folder_is_refused()
         {
             using var work = new WorkFolder("1");

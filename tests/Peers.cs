@@ -30,10 +30,6 @@ namespace System_Controller.Tests
 
         public WorkFolder(string access_setting)
         {
-            // hadler leaves its kiosk-client listener (5003) open, as the program ends there: an earlier
-            // test's one is closed when it is collected.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             Directory.SetCurrentDirectory(Path);
             File.WriteAllLines(BoraInfo, new[] { "pc_system_id PC0001", "client_ver_id 100 Demo", "mode_status_flag 1010101", "server_access " + access_setting });
         }
