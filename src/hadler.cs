@@ -64,7 +64,7 @@ namespace System_Controller
         private int server_port_number = 7070;
 
         // 기다림 용도 변수 선언
-        int count1 = 3;
+        int extract_print_count = 3;
         int count2 = 0;
 
         //서버와 통신 함수 선언
@@ -786,16 +786,16 @@ namespace System_Controller
             // 이벤트 EventType == Ionic.Zip.ZipProgressEventType.Extracting_BeforeExtractEntry가 발생할 때마다 아래 실행
             else if (e.EventType == Ionic.Zip.ZipProgressEventType.Extracting_BeforeExtractEntry)
             {
-                double current_progress = e.EntriesTotal;
+                double entries_total = e.EntriesTotal;
                 double entries_extracted = e.EntriesExtracted + 1;
 
-                string son_chun_bun_bei = (entries_extracted / current_progress * 100).ToString();
+                string son_chun_bun_bei = (entries_extracted / entries_total * 100).ToString();
 
-                count1++;
-                if (count1 > 3)
+                extract_print_count++;
+                if (extract_print_count > 3)
                 {
-                    count1 = 0;
-                    Console.WriteLine(entries_extracted + " / " + current_progress);
+                    extract_print_count = 0;
+                    Console.WriteLine(entries_extracted + " / " + entries_total);
                 }
             }
             // 압축 풀기 완료 이벤트 발생 시 아래 실행
