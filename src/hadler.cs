@@ -230,8 +230,7 @@ namespace System_Controller
                     string url = "http://checkip.dyndns.org/";
                     WebClient wc = new WebClient();
                     UTF8Encoding utf8 = new UTF8Encoding();
-                    string request = "";
-                    request = utf8.GetString(wc.DownloadData(url));
+                    string request = utf8.GetString(wc.DownloadData(url));
                     request = request.Substring(request.IndexOf("Current IP Address:"));
                     request = request.Substring(0, request.IndexOf("</body>"));
                     request = request.Split(':')[1].Trim();
@@ -309,19 +308,14 @@ namespace System_Controller
                     {
                         // 최신 버전이 아닐 시 영향을 받는 변수들 정리
                         // 사실 my_client_ver_id, bora_ver_name 은 받기 전 갖고 있는 값
-                        string recommand_client_ver_id = null;
                         string url_file_download = null;
 
                         string[] recvMsg_Recommand_Version = msg_fromServer.Split(',');
 
                         my_client_ver_id = recvMsg_Recommand_Version[0];
-                        recommand_client_ver_id = my_client_ver_id;
                         url_file_download = recvMsg_Recommand_Version[1];
 
-                        var requestFileUri = url_file_download;
-
                         string[] SplitSentence = recvMsg_Recommand_Version[2].Split('_');
-                        bora_ver_name = null;
                         bora_ver_name = SplitSentence[SplitSentence.Length - 1]; // 이상한 값 나옴 - 변경(4/26)
 
                         if (!IsPlainFileName(bora_ver_name))
@@ -357,7 +351,7 @@ namespace System_Controller
                             wc.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(fileDownloadCompleted);
                             wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(fileDownloadProgressChanged);
 
-                            wc.DownloadFileAsync(new Uri(requestFileUri), destFileName);
+                            wc.DownloadFileAsync(new Uri(url_file_download), destFileName);
 
                             IsdownloadCompleted = false;
 
@@ -789,8 +783,6 @@ namespace System_Controller
                 double entries_total = e.EntriesTotal;
                 double entries_extracted = e.EntriesExtracted + 1;
 
-                string son_chun_bun_bei = (entries_extracted / entries_total * 100).ToString();
-
                 extract_print_count++;
                 if (extract_print_count > 3)
                 {
@@ -802,9 +794,6 @@ namespace System_Controller
             else if (e.EventType == Ionic.Zip.ZipProgressEventType.Extracting_AfterExtractAll)
             {
                 Console.WriteLine("압축 풀기 완료 : " + e.ArchiveName);
-
-                // 압축 푼 총 파일 갯수 반환 함수
-                double total_zip_file = e.EntriesTotal;
                 Console.WriteLine("압축 풀기 완료");
             }
         }
