@@ -829,9 +829,9 @@ namespace System_Controller
 
 
                 // 클라이언트 전용 소켓 생성 및 연결 수락 및 아이피 정보 얻기
-                IPEndPoint clientsock = (IPEndPoint)socketforclient.RemoteEndPoint;
-                string ipv4_address = clientsock.Address.ToString();
-                string port_number = clientsock.Port.ToString();
+                IPEndPoint client_endpoint = (IPEndPoint)socketforclient.RemoteEndPoint;
+                string ipv4_address = client_endpoint.Address.ToString();
+                string port_number = client_endpoint.Port.ToString();
                 Console.WriteLine("RECIEVE 서버 - 클라이언트 접속 : IPv4 = " + ipv4_address + ", Port = " + port_number);
                 Logger.Instance.Info("RECIEVE 서버 - 클라이언트 접속 : IPv4  " + ipv4_address + ", Port = " + port_number);
 
@@ -963,10 +963,10 @@ namespace System_Controller
             StreamReader sr = null;
             StreamWriter sw = null;
 
-            IPAddress ip_test = IPAddress.Parse("127.0.0.1");
+            IPAddress ip_loopback = IPAddress.Parse("127.0.0.1");
 
             //클라이언트 접속 대기 하기
-            server_listen = new TcpListener(ip_test, 5003);
+            server_listen = new TcpListener(ip_loopback, 5003);
             server_listen.Start();
             Console.WriteLine("BORA_Local_Server 수신 대기 시작 및 BORA_Client 연결 대기중...");
             Logger.Instance.Info("BORA_Local_Server 수신 대기 시작 및 BORA_Client 연결 대기중...");
